@@ -129,7 +129,7 @@ namespace BusinessIntelligenceTransfer.Statistics
                 _currentConfig = dataSet;
                 _statisticsContainer.Add(_currentConfig,new BITrackingEventConfigSet());
                 #if DEBUG
-                 System.Diagnostics.Debug.Print("Create a new inline confgi : " + dataSet.Client_Scenario);
+                 System.Diagnostics.Debug.Print("Create a new inline confgi : " + dataSet.UI_Language);
                 #endif
             } else
             {
@@ -166,7 +166,7 @@ namespace BusinessIntelligenceTransfer.Statistics
                     
                 }
 #if DEBUG
-                System.Diagnostics.Debug.Print("Merge record : " + dataSet.Value);
+                System.Diagnostics.Debug.Print("Merge record : " + dataSet.EventLabel);
 #endif
 
             }
