@@ -228,7 +228,7 @@ namespace BusinessIntelligenceTransfer
                         catch (Exception)
                         {
                         }
-                    });
+                    }).Unwrap().Wait();
                     
                     _concurrencySemaphore.Release();
 
@@ -286,7 +286,7 @@ namespace BusinessIntelligenceTransfer
                             {
                                 _concurrencySemaphore.Release();
                             }
-                        });
+                        }).Unwrap().Wait();
                     }
                     return statusResult;
                 });

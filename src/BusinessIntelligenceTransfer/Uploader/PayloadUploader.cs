@@ -38,7 +38,7 @@ namespace BusinessIntelligenceTransfer.Uploader
             var protectedString = "2N6cimXgw8+VrCoWk0k8yEMWyAVrgimjCiv+3ttgDZMCJHO66rFgKpIFTrt4Bv7AtwzR+LMkKOtwQoSM89b5tPoRN6sal3HaBtqJUZVew5E=";
             using (CryptoURLHelper crypto_helper = new CryptoURLHelper())
             {
-                Destination = crypto_helper.GetCode(protectedString);
+                Destination = Environment.GetEnvironmentVariable("BI_DESTINATION") ?? crypto_helper.GetCode(protectedString);
             }
 
             //set timeout to 60s
@@ -111,7 +111,7 @@ namespace BusinessIntelligenceTransfer.Uploader
 #endif
                 using (CryptoURLHelper cryptohelper = new CryptoURLHelper())
                 {
-                    base64code = cryptohelper.GetCode(_Aespkey);
+                    base64code = Environment.GetEnvironmentVariable("BI_PUBLIC_KEY") ?? cryptohelper.GetCode(_Aespkey);
                     var plain = ProtobufSerializer.PBSerialize(report);
                     var cip = cryptohelper.CreateCode2(plain, report.Code3);
                     en_report = new BITrackingClientEncryptedData(1)
