@@ -36,7 +36,7 @@ namespace BusinessIntelligenceTransfer.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("BI_PUBLIC_KEY", _fixture.PublicKey);
+            Environment.SetEnvironmentVariable("BI_PUBLIC_KEY", _fixture.Server.PublicKey);
             Directory.Delete(Path.GetDirectoryName(_uapFolder), true);
         }
 
@@ -54,6 +54,11 @@ namespace BusinessIntelligenceTransfer.Tests
                 File.WriteAllText(path, string.Concat(records.Select(record => aes.Encrypt(record).Result)));
             }
             return path;
+        }
+
+        private static IEnumerable<string> LabelsAndCounts(BITrackingEventConfigSet group)
+        {
+            return group.Client_Events.Select(ev => ev.EventLabel + ":" + ev.EventCount);
         }
 
         private List<BITrackingClientReportData> ReportsAfter(int count)
@@ -86,13 +91,13 @@ namespace BusinessIntelligenceTransfer.Tests
 
             BITrackingClientReportData uapReport = reports.Single(report => report.BITrackingEventGroups.Count == 2);
             BITrackingEventConfigSet english = uapReport.BITrackingEventGroups.Single(group => group.UI_Language == "en-US");
-            Assert.Equal(new[] { "open:5", "close:1" }, english.Client_Events.Select(ev => ev.EventLabel + ":" + ev.EventCount));
+            Assert.Equal(new[] { "open:5", "close:1" }, LabelsAndCounts(english));
             BITrackingEventConfigSet french = uapReport.BITrackingEventGroups.Single(group => group.UI_Language == "fr-FR");
-            Assert.Equal(new[] { "open:1" }, french.Client_Events.Select(ev => ev.EventLabel + ":" + ev.EventCount));
+            Assert.Equal(new[] { "open:1" }, LabelsAndCounts(french));
             Assert.Equal(101, french.Client_Events[0].EventSubject);
 
             BITrackingClientReportData desktopReport = reports.Single(report => report.BITrackingEventGroups.Count == 1);
-            Assert.Equal(new[] { "scan:5" }, desktopReport.BITrackingEventGroups[0].Client_Events.Select(ev => ev.EventLabel + ":" + ev.EventCount));
+            Assert.Equal(new[] { "scan:5" }, LabelsAndCounts(desktopReport.BITrackingEventGroups[0]));
 
             Assert.False(File.Exists(uapFile));
             Assert.False(File.Exists(desktopFile));

@@ -19,14 +19,11 @@ namespace BusinessIntelligenceTransfer.Tests
             string url = "http://127.0.0.1:" + port + "/";
             Server = new CollectionServer(url);
             Server.Start();
-            PublicKey = Server.PublicKey;
             Environment.SetEnvironmentVariable("BI_DESTINATION", url);
-            Environment.SetEnvironmentVariable("BI_PUBLIC_KEY", PublicKey);
+            Environment.SetEnvironmentVariable("BI_PUBLIC_KEY", Server.PublicKey);
         }
 
         public CollectionServer Server { get; }
-
-        public string PublicKey { get; }
 
         public void Dispose()
         {
