@@ -79,7 +79,8 @@ namespace BusinessIntelligenceTransfer.Tests
         {
             int before = _fixture.Server.Reports.Count;
             string uapFile = WriteRecords(_uapFolder, "uap.abi", ConfigEn, Event(100, "open", 2), Event(100, "close", 1),
-                Event(100, "open", 3), ConfigFr, Event(101, "open", 1));
+                "{\"EventSubject\":100,\"EventLabel\":", Event(100, "open", 3),
+                "{\"UI_Language\":\"de-DE\",\"UAP_Version\":", Event(100, "lost", 1), ConfigFr, Event(101, "open", 1));
             string desktopFile = WriteRecords(_desktopFolder, "desktop.abi", ConfigEn, Event(102, "scan", 4), Event(102, "scan", 1));
 
             Assert.Equal(BIUploadStatus.Success, await Send(_uapFolder, _desktopFolder));

@@ -124,7 +124,7 @@ namespace BusinessIntelligenceTransfer.Statistics
         {
             BITrackingEventConfigSet dataSet = new BITrackingEventConfigSet();
             dataSet = GiftBoxRecordCast(dataSet, recordInfo);
-            if(!_statisticsContainer.ContainsKey(dataSet))
+            if(dataSet != null && !_statisticsContainer.ContainsKey(dataSet))
             {
                 _currentConfig = dataSet;
                 _statisticsContainer.Add(_currentConfig,new BITrackingEventConfigSet());
@@ -150,6 +150,7 @@ namespace BusinessIntelligenceTransfer.Statistics
                 resultIndex = index = 0;
                 dataSet = new BITrackingEventDataSet();
                 dataSet = GiftBoxRecordCast<BITrackingEventDataSet>(dataSet, recordInfo);
+                if (dataSet == null) return;
 
                 if (_statisticsContainer[_currentConfig].Client_Events.Where(sv =>
                 {
