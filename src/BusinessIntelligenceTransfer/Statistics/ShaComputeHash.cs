@@ -19,6 +19,7 @@ namespace BusinessIntelligenceTransfer.Statistics
             {
                 string source = hashSource.Trim();
                 byte[] sourcebytes = Encoding.UTF8.GetBytes(source);
+                _sha256?.Dispose();
                 _sha256 = SHA256.Create();
                 byte[] hashbytes = _sha256.ComputeHash(sourcebytes);
                 string strInput = BitConverter.ToString(hashbytes);
@@ -66,6 +67,7 @@ namespace BusinessIntelligenceTransfer.Statistics
         
         public void Dispose()
         {
+            _sha256?.Dispose();
             GC.SuppressFinalize(this);
         }
     }

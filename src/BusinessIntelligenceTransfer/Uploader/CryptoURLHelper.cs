@@ -78,16 +78,20 @@ namespace BusinessIntelligenceTransfer.Uploader
 
         public string RSAEncrypt(string publicKey, string content)
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-            rsa.FromXmlString(publicKey);
-            return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(content), false));
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+            {
+                rsa.FromXmlString(publicKey);
+                return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(content), false));
+            }
         }        
 
         public string RSADecrypt(string privateKey, string encryptedContent)
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-            rsa.FromXmlString(privateKey);
-            return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(encryptedContent), false));
+            using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+            {
+                rsa.FromXmlString(privateKey);
+                return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(encryptedContent), false));
+            }
         }
 
         private byte[] AESEncrypt(byte[] source, byte[] key)

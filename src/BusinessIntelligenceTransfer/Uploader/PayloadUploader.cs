@@ -147,9 +147,11 @@ namespace BusinessIntelligenceTransfer.Uploader
             try
             {
                 string strHashData = SN + UUID + Caller + Time.ToString(@"MM\/dd\/yyyy HH:mm:ss:fff");
-                SHA256CryptoServiceProvider sha256Hasher = new SHA256CryptoServiceProvider();
-                byte[] data = Encoding.UTF8.GetBytes(strHashData);
-                result = sha256Hasher.ComputeHash(data);
+                using (SHA256CryptoServiceProvider sha256Hasher = new SHA256CryptoServiceProvider())
+                {
+                    byte[] data = Encoding.UTF8.GetBytes(strHashData);
+                    result = sha256Hasher.ComputeHash(data);
+                }
                 base64code = strHashData;
             }
             catch (Exception e)
@@ -168,10 +170,12 @@ namespace BusinessIntelligenceTransfer.Uploader
             try
             {
                 string strHashData = TrackID + SN + Model + UUID + Caller + Time.ToString(@"yyyyMMddHHmmssfff");
-                SHA256CryptoServiceProvider sha256Hasher = new SHA256CryptoServiceProvider();
-                byte[] data = Encoding.UTF8.GetBytes(strHashData);
-                var padata = sha256Hasher.ComputeHash(data);
-                base64code = Convert.ToBase64String(padata);
+                using (SHA256CryptoServiceProvider sha256Hasher = new SHA256CryptoServiceProvider())
+                {
+                    byte[] data = Encoding.UTF8.GetBytes(strHashData);
+                    var padata = sha256Hasher.ComputeHash(data);
+                    base64code = Convert.ToBase64String(padata);
+                }
             }
             catch (Exception e)
             {
