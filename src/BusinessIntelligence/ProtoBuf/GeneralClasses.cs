@@ -81,9 +81,9 @@ namespace BusinessIntelligence.ProtoBuf
             int hash = 0;
             var hashfields = typeof(BITrackingEventDataSet).GetFields();
 
-            foreach (var filed in hashfields)
+            foreach (var field in hashfields)
             {
-                hash ^= filed.GetHashCode();
+                hash ^= field.GetHashCode();
             }
             return hash;
         }
@@ -191,9 +191,9 @@ namespace BusinessIntelligence.ProtoBuf
             int hash = 0;
             var hashfields = typeof(BITrackingEventConfigSet).GetFields();
 
-            foreach (var filed in hashfields)
+            foreach (var field in hashfields)
             {
-                hash ^= filed.GetHashCode();
+                hash ^= field.GetHashCode();
             }
             return hash;
         }

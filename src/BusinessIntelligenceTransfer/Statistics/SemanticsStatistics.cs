@@ -42,9 +42,9 @@ namespace BusinessIntelligenceTransfer.Statistics
                         while ((line = file.ReadLine()) != null)
                         {
                             string normalsource = aesdecrypt.Decrypt(line);
-                            string NormalWinRegex = PostProcessSpecialCharacter(normalsource);
-                            RecordType Type = GetRecordType(NormalWinRegex);
-                            MergeStatisticsRecord(NormalWinRegex, Type);
+                            string recordInfo = PostProcessSpecialCharacter(normalsource);
+                            RecordType Type = GetRecordType(recordInfo);
+                            MergeStatisticsRecord(recordInfo, Type);
                            
                             line = string.Empty;
                         }

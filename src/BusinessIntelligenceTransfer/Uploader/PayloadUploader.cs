@@ -52,7 +52,7 @@ namespace BusinessIntelligenceTransfer.Uploader
         {
             try
             {
-                string base64code = string.Empty;
+                string publicKey = string.Empty;
                 BITrackingClientReportData report = new BITrackingClientReportData(1);
                 report.Track_ID = string.IsNullOrEmpty(trackid) ? TrackID : trackid;
                 var simplechecksum = new Statistics.SimpleCheckSum();
@@ -73,7 +73,7 @@ namespace BusinessIntelligenceTransfer.Uploader
                 {
                     report.Track_ID = outCalStr;
                 }
-                var sha256Code = string.Empty;
+                var hashData = string.Empty;
                 report.Track_ProtocolVer = TrackProtocolVer;
                 report.Track_Serial_Count = BusinessIntelligenceUploader.Context.TrackSerialCount;
                 report.Client_utcDateTime = File.GetLastWriteTimeUtc(Recordfile);
@@ -88,8 +88,8 @@ namespace BusinessIntelligenceTransfer.Uploader
                                                       report.Client_RandomUUID,
                                                       report.Client_CallerAppName,
                                                       report.Client_utcDateTime,
-                                                      out sha256Code);
-                report.Code2 = "[" + report.Client_utcDateTime.ToString("yyyyMMddHHmmssfff") + sha256Code + "]";
+                                                      out hashData);
+                report.Code2 = "[" + report.Client_utcDateTime.ToString("yyyyMMddHHmmssfff") + hashData + "]";
                 report.Code3 = GetSha256HashCodeV2(report.Track_ID,
                                                    report.SerialNumber,
                                                    report.Client_DeviceModel,
@@ -111,19 +111,19 @@ namespace BusinessIntelligenceTransfer.Uploader
 #endif
                 using (CryptoURLHelper cryptohelper = new CryptoURLHelper())
                 {
-                    base64code = Environment.GetEnvironmentVariable("BI_PUBLIC_KEY") ?? cryptohelper.GetCode(_Aespkey);
+                    publicKey = Environment.GetEnvironmentVariable("BI_PUBLIC_KEY") ?? cryptohelper.GetCode(_Aespkey);
                     var plain = ProtobufSerializer.PBSerialize(report);
                     var cip = cryptohelper.CreateCode2(plain, report.Code3);
                     en_report = new BITrackingClientEncryptedData(1)
                     {
                         Track_ID = report.Track_ID,
                         Track_ProtocolVer = report.Track_ProtocolVer,
-                        Code = cryptohelper.RSAEncrypt(base64code, report.Code3),
+                        Code = cryptohelper.RSAEncrypt(publicKey, report.Code3),
                         Package = cip,
                     };
                 }
 
-                base64code = string.Empty;
+                publicKey = string.Empty;
                 return SendSingleHttpClientPost(Recordfile);
             }
             catch (Exception e)
@@ -140,10 +140,10 @@ namespace BusinessIntelligenceTransfer.Uploader
 
 
 
-        private byte[] GetSha256HashCode(string SN, string UUID, string Caller, DateTime Time, out string base64code)
+        private byte[] GetSha256HashCode(string SN, string UUID, string Caller, DateTime Time, out string hashData)
         {
             byte[] result = null;
-            base64code = string.Empty;
+            hashData = string.Empty;
             try
             {
                 string strHashData = SN + UUID + Caller + Time.ToString(@"MM\/dd\/yyyy HH:mm:ss:fff");
@@ -152,7 +152,7 @@ namespace BusinessIntelligenceTransfer.Uploader
                     byte[] data = Encoding.UTF8.GetBytes(strHashData);
                     result = sha256Hasher.ComputeHash(data);
                 }
-                base64code = strHashData;
+                hashData = strHashData;
             }
             catch (Exception e)
             {
