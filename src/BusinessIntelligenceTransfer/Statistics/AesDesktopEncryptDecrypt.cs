@@ -23,7 +23,7 @@ namespace BusinessIntelligenceTransfer.Statistics
         {
 
 
-            Task<string> task = Task.Run(() =>
+            return Task.Run(() =>
             {
                 if (string.IsNullOrEmpty(source))
                 {
@@ -58,8 +58,6 @@ namespace BusinessIntelligenceTransfer.Statistics
 
                 return "";
             });
-            
-            return task;
         }
 
         public string Decrypt(string source)

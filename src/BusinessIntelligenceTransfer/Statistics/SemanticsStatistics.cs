@@ -78,8 +78,7 @@ namespace BusinessIntelligenceTransfer.Statistics
 
         private string PostProcessSpecialCharacter(string source)
         {
-            string refactor = source.Replace("\\", "\\\\");
-            return refactor;
+            return source.Replace("\\", "\\\\");
         }
 
         enum RecordType { EVENT, CONFIG, UNKNOWN=99 };

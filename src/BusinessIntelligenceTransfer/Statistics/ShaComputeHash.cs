@@ -22,8 +22,7 @@ namespace BusinessIntelligenceTransfer.Statistics
                 _sha256?.Dispose();
                 _sha256 = SHA256.Create();
                 byte[] hashbytes = _sha256.ComputeHash(sourcebytes);
-                string strInput = BitConverter.ToString(hashbytes);
-                _outHash = strInput.Replace("-", "");
+                _outHash = BitConverter.ToString(hashbytes).Replace("-", "");
 #if DEBUG
                 System.Diagnostics.Debug.Print("SHA256 hash : "  + _outHash);
 #endif
@@ -46,7 +45,7 @@ namespace BusinessIntelligenceTransfer.Statistics
                 return null;
             }
 
-            byte[] rawdata = new byte[(int)hexSource.Length / 2];
+            byte[] rawdata = new byte[hexSource.Length / 2];
             try
             {
                 for (int index = 0; index < hexSource.Length; index += 2)

@@ -173,8 +173,7 @@ namespace BusinessIntelligenceTransfer.Uploader
                 using (SHA256CryptoServiceProvider sha256Hasher = new SHA256CryptoServiceProvider())
                 {
                     byte[] data = Encoding.UTF8.GetBytes(strHashData);
-                    var padata = sha256Hasher.ComputeHash(data);
-                    base64code = Convert.ToBase64String(padata);
+                    base64code = Convert.ToBase64String(sha256Hasher.ComputeHash(data));
                 }
             }
             catch (Exception e)
